@@ -1,0 +1,10 @@
+using System.Net;
+
+namespace EvvaRex
+{
+    public class APIResult
+    {
+        public HttpStatusCode Code { get; set; }
+        public string Content { get; set; }
+    }
+}

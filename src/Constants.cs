@@ -1,0 +1,7 @@
+namespace EvvaRex
+{
+    internal class Constants
+    {
+        public const string AppName = "Security";
+    }
+}

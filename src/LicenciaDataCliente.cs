@@ -1,0 +1,9 @@
+namespace EvvaRex
+{
+    /// <summary>
+    /// Cuerpo JSON que ClienteHTTP envia al proxy de licencias.
+    /// </summary>
+    public class LicenciaDataCliente
+    {
+    }
+}
