@@ -49,7 +49,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP();
+                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
                 ProxyResponse p = wsclient.GetTangoIniData();
 
                 return p;
@@ -65,7 +65,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP();
+                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
                 return wsclient.ValidarLicencia(lic);
             }
             catch (Exception e)
@@ -79,7 +79,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP();
+                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
                 ProxyResponse p = wsclient.Ping();
 
                 // Only Ping checks the reply signature. A reply whose hash does not match becomes
@@ -104,7 +104,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP();
+                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
                 wsclient.Salir(lic);
             }
             catch (Exception e)
@@ -118,8 +118,8 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP();
-                wsclient.Salir(lic);
+                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                wsclient.SalirAsync(lic, callback);
             }
             catch (Exception e)
             {

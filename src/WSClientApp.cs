@@ -217,6 +217,7 @@ namespace EvvaRex
                 dynamic jsonToSend = new JObject();
                 jsonToSend.llave = this.llave;
                 cmd = "AddParameter()";
+                request.Parameters.Clear();
                 request.AddParameter("application/json; charset=utf-8", jsonToSend.ToString(), ParameterType.RequestBody);
                 request.RequestFormat = DataFormat.Json;
                 cmd = "urlBase/licencia/jsonToSend.codigolicencia";

@@ -111,10 +111,10 @@ namespace EvvaRex
             request.AddHeader("x-llave", llave);
             request.AddHeader("x-id", UnqId.GetUnqId());
         }
-        public WSClientHTTP()
+        public WSClientHTTP(Uri host = null)
         {
             client = new RestClient();
-            client.BaseUrl = new Uri("https://www.licenses.example");
+            client.BaseUrl = host ?? new Uri("https://www.licenses.example");
             request = new RestRequest(Method.POST);
             request.AddHeader("x-id", UnqId.GetUnqId());
         }
