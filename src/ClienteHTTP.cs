@@ -27,6 +27,11 @@ namespace EvvaRex
             host = pHost;
         }
 
+        private WSClientHTTP NuevoWSClient()
+        {
+            return new WSClientHTTP(host == null ? null : new Uri(host));
+        }
+
         /// <summary>
         /// Returns a new empty Licencia; nothing is requested from the server.
         /// </summary>
@@ -49,7 +54,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                WSClientHTTP wsclient = NuevoWSClient();
                 ProxyResponse p = wsclient.GetTangoIniData();
 
                 return p;
@@ -65,7 +70,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                WSClientHTTP wsclient = NuevoWSClient();
                 return wsclient.ValidarLicencia(lic);
             }
             catch (Exception e)
@@ -79,7 +84,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                WSClientHTTP wsclient = NuevoWSClient();
                 ProxyResponse p = wsclient.Ping();
 
                 // Only Ping checks the reply signature. A reply whose hash does not match becomes
@@ -104,7 +109,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                WSClientHTTP wsclient = NuevoWSClient();
                 wsclient.Salir(lic);
             }
             catch (Exception e)
@@ -118,7 +123,7 @@ namespace EvvaRex
         {
             try
             {
-                WSClientHTTP wsclient = new WSClientHTTP(host == null ? null : new Uri(host));
+                WSClientHTTP wsclient = NuevoWSClient();
                 wsclient.SalirAsync(lic, callback);
             }
             catch (Exception e)
