@@ -5,7 +5,7 @@ namespace EvvaRex
 {
     internal class BASE36
     {
-        private static readonly char[] _charArray = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ".ToCharArray();
+        private static readonly char[] _charArray = _charList.ToCharArray();
         private const string _charList = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
         /// <summary>
