@@ -39,9 +39,7 @@ namespace EvvaRex
         {
             try
             {
-                Licencia l = new Licencia();
-
-                return l;
+                return new Licencia();
             }
             catch (Exception e)
             {
@@ -55,9 +53,7 @@ namespace EvvaRex
             try
             {
                 WSClientHTTP wsclient = NuevoWSClient();
-                ProxyResponse p = wsclient.GetTangoIniData();
-
-                return p;
+                return wsclient.GetTangoIniData();
             }
             catch (Exception e)
             {

@@ -1,6 +1,5 @@
 using CommonS360;
 using Jose;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 using System;
@@ -54,7 +53,6 @@ namespace EvvaRex
                 request.RequestFormat = DataFormat.Json;
 
                 IRestResponse response = client.Execute(request);
-                string content = response.Content;
                 resultado.Code = response.StatusCode;
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
@@ -84,7 +82,6 @@ namespace EvvaRex
                 string result = "ERROR";
                 request.Resource = urlBase + "/ping.php";
                 IRestResponse response = client.Execute(request);
-                string content = response.Content;
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     result = response.StatusCode.ToString();                    
@@ -112,8 +109,7 @@ namespace EvvaRex
                         { "id", id }
                 };
 
-                string temp = UnqId.GetUnqId();
-                var secretKey = Encoding.ASCII.GetBytes(temp);
+                var secretKey = Encoding.ASCII.GetBytes(UnqId.GetUnqId());
 
                 string token = JWT.Encode(payload, secretKey, JwsAlgorithm.HS256);
 
@@ -154,7 +150,6 @@ namespace EvvaRex
                 jsonToSend.unqID = UnqId.GetUnqId();
                 jsonToSend.programa = program;
                 jsonToSend.modulo = module;
-                string cJSON = JsonConvert.SerializeObject(jsonToSend);
                 cmd = "AddParameter()";
                 {
                     request.AddHeader("Content-Type", "application/json");

@@ -123,7 +123,6 @@ namespace EvvaRex
             request.Resource = "/EvvaRex/public/licencias/unqid/" + UnqId.GetUnqId()+"/"+token;
             request.Method= Method.GET;
             IRestResponse response = client.Execute(request);
-            var content = response.Content;
             return response.StatusCode;
         }
 
@@ -137,8 +136,7 @@ namespace EvvaRex
             var content = response.Content;
 
             if (response.StatusCode == System.Net.HttpStatusCode.OK) {
-                var o = JsonConvert.DeserializeObject<ProxyResponse>(content);
-                return o;
+                return JsonConvert.DeserializeObject<ProxyResponse>(content);
             } else {
                 return null;
             }
@@ -174,7 +172,6 @@ namespace EvvaRex
         }
         public ProxyResponse Ping()
         {
-            string guid = UnqId.GetUnqId();
             request.Resource = "/getping";
             request.Timeout = 2000;
             IRestResponse response = client.Execute(request);
